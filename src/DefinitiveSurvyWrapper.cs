@@ -4,7 +4,6 @@ using System.Linq;
 using TGS.DataInterface.DataModel.Entity;
 using TGS.BasePB;
 using TGS.BaseData;
-using TGS.BaseData.DataFactory;
 using System.Data;
 using TGS.Config.UnitSystem;
 using TGS.Config;

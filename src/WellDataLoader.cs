@@ -10,7 +10,6 @@ using TGS.DataInterface.DataModel.Entity;
 using TGS.BasePB;
 using TGS.DataInterface.DataModel;
 using TGS.DataInterface.DataModel.Wrapper;
-using TGS.GeoBaseData;
 using TGS.ModuleInterface.PropertyManager.Property;
 using TGS.ModuleInterface.PropertyManager;
 using TGS.WellData;
@@ -670,7 +669,7 @@ namespace WellDataAssist
                             continue;
                         }
                         param = DeviationAdjust.GetTvdToMdData(depth, dipList, wellBasic);
-                        trackData = new WellTrackData(pnt) { Tvd = depth, Angle = param.InclineAngle, Azim = param.Azimuth };
+                        trackData = new WellTrackData(pnt) { Md = param.Md, Tvd = depth, Angle = param.InclineAngle, Azim = param.Azimuth };
                         break;
                     case ASG_DEPTH_TYPE.TVDSS:
                         // TVDSS is converted to TVD with the same KB relation, which is symmetric,
@@ -682,7 +681,7 @@ namespace WellDataAssist
                             continue;
                         }
                         param = DeviationAdjust.GetTvdToMdData(tvd, dipList, wellBasic);
-                        trackData = new WellTrackData(pnt) { Tvd = tvd, Angle = param.InclineAngle, Azim = param.Azimuth };
+                        trackData = new WellTrackData(pnt) { Md = param.Md, Tvd = tvd, Angle = param.InclineAngle, Azim = param.Azimuth };
                         break;
                 }
                 if (trackData == null)
@@ -696,7 +695,7 @@ namespace WellDataAssist
                     // itself.
                     TGS.DataInterface.Deviation.CalculateTrackData.GetCurrentTrackData(new WellTrackData(pointList.getAllPoint().Where(d => d.getDepth() < trackData.Md).OrderBy(d => d.getDepth()).Last()), trackData, wellBasic);
                     bool isTwtNull = false;
-                    if (dataList.DstType == ASG_DEPTH_TYPE.TWT)
+                    if (dataList.DstType == ASG_DEPTH_TYPE.TWT || dataList.DstType == ASG_DEPTH_TYPE.OWT)
                     {
                         trackData.Twt = GetTwtByTvdss(dataList.WellCode, trackData.Tvdss,ref isTwtNull);
                     }

@@ -6,7 +6,6 @@ using TGS.BasePB;
 using TGS.BaseData;
 using TGS.Config;
 using TGS.Config.UnitSystem;
-using TGS.Config.UnitSystem.UnitSyStemDAO;
 using System.Data;
 using TGS.DataInterface.DataModel.Interface;
 using TGS.DataInterface.DataModel;
@@ -769,7 +768,7 @@ namespace WellDataAssist
                 }
             }
             // 2,尾巴截断
-            if (lastRangeMid < tracks.Count - 2)
+            if (lastRangeMid < tracks.Count - 1)
             {
                 next = new WellTrackData(tracks[lastRangeMid + 1]);
                 PushTrackData(dev, next, depthType, minDepth, maxDepth, true, false);

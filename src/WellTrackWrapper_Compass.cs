@@ -3,21 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 
-using TGS_CSharpWrapper;
-using TGS_CSharpWrapper.DataModel;
 using TGS.DataInterface.DataModel.Entity;
 using TGS.DataInterface.DataModel.Wrapper;
-using TGS.Config.Environment;
 using TGS.DataInterface;
 
 using TGS.BaseData;
 using TGS.BasePB;
 
-using TGS.Rendering.PB.Net;
 using TGS;
-using TGS.GeoShape.PB.Net;
 using TGS.ModuleInterface;
-using TGSProject;
 using TGSWellPB.Net;
 using TGS.Config.UnitSystem;
 using Google.Protobuf;

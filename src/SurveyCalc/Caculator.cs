@@ -73,14 +73,14 @@ namespace WellDataAssist.SurveyCalc
             var data = new SvyCalcDataProxy<SurveyCalcData>();
             for (int i = 0; i < ValidFields.Length; i++)
             {
-                data[validFields[i]] = SurveyCalcManager.Instance().VisualMeasureValue(double.Parse(row[fieldColumns[i]].ToString()), classIds[i], fieldUnits[i]);
+                data[ValidFields[i]] = SurveyCalcManager.Instance().VisualMeasureValue(double.Parse(row[fieldColumns[i]].ToString()), classIds[i], fieldUnits[i]);
             }
             // Parameter offsets are added after unit conversion, so CalcParam holds values in
             // algorithm units.
             ProcessCalcData(data.Data);
             for (int i = 0; i < ValidFields.Length; i++)
             {
-                data[validFields[i]] += CalcParam[validFields[i]];
+                data[ValidFields[i]] += CalcParam[ValidFields[i]];
             }
             return data.Data;
         }
