@@ -7,8 +7,8 @@ namespace TGS.DataInterface.DataModel.Entity
         public string WellName { get; set; }
         public double DrilledDepth { get; set; }
         public double ElevKB { get; set; }
-        public string WellType { get; set; }
-        public string WellStyle { get; set; }
+        public string WellType { get; set; } = "";
+        public string WellStyle { get; set; } = "";
         public double ActualX { get; set; }
         public double ActualY { get; set; }
     }
