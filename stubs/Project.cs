@@ -19,7 +19,7 @@ namespace TGSProjectManage
         /// <summary>The name of the default track table, and of the track table kind.</summary>
         public const string TrackTable = "WellTrack";
         /// <summary>Every point table holds its depth in this column.</summary>
-        public const string DepthColumn = "MD";
+        private const string DepthColumn = "MD";
 
         private readonly string _path;
         private readonly UnitSystemManager _unitSysMgr = new UnitSystemManager();
@@ -57,7 +57,10 @@ namespace TGSProjectManage
             return Tables.TryGetValue((wellCode, tableName), out DataTable table) ? new SqlPointList(table, DepthColumn) : null;
         }
 
-        /// <summary>A well without curves has an empty curve list.</summary>
+        /// <summary>
+        /// The project has one log table, the one GetLogTabName names; a well without curves has
+        /// an empty curve list.
+        /// </summary>
         public ICurveList getWellDataCurve(string wellCode, string tableName)
         {
             return Curves.TryGetValue(wellCode, out CurveList curves) ? curves : new CurveList();
