@@ -150,11 +150,9 @@ namespace WellDataAssist
 
             foreach (var st in _trackList)
             {
-                DefinitiveSurveyStation ds = new DefinitiveSurveyStation();
-                // This assignment discards the new instance, so ds aliases st and every conversion
-                // below overwrites the caller's station in _trackList; a second call converts
-                // already-converted values again.
-                ds = st;
+                // A copy, so the conversions below leave the caller's station in _trackList as
+                // stored, and a second call converts the stored values again.
+                DefinitiveSurveyStation ds = CopyStation(st);
 
                 // Md
                 if (dic.ContainsKey(DefinitiveSurveyStation.MdField))
@@ -253,10 +251,9 @@ namespace WellDataAssist
 
             foreach (var st in _trackList)
             {
-                // Unlike the visual deviation method, ds is a fresh station, so a field whose unit
-                // entry is missing from the table's unit dictionary stays at its default value
-                // instead of keeping the stored value.
-                DefinitiveSurveyStation ds = new DefinitiveSurveyStation();
+                // As in the visual deviation method, ds is a copy of the station, so a field whose
+                // unit entry is missing from the table's unit dictionary keeps the stored value.
+                DefinitiveSurveyStation ds = CopyStation(st);
                 DataRow row = dataTable.NewRow();
 
                 //md
@@ -344,6 +341,12 @@ namespace WellDataAssist
             }
 
             return true;
+        }
+
+        /// <summary>A copy of the station, field by field.</summary>
+        private static DefinitiveSurveyStation CopyStation(DefinitiveSurveyStation st)
+        {
+            return new DefinitiveSurveyStation { md = st.md, tvd = st.tvd, inclination = st.inclination, azimuth = st.azimuth, offset_east = st.offset_east, offset_north = st.offset_north, dogleg_severity = st.dogleg_severity, vertical_sect = st.vertical_sect };
         }
 
         /// <summary>

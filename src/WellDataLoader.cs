@@ -98,7 +98,7 @@ namespace WellDataAssist
             List<WellTrackData> list = new List<WellTrackData>();
             string tabName = curTrackProperty.TableName;
             IPointList pList = project.getWellDataPoint(wellCode, tabName);
-            IDataList pntData = pList.copyData();
+            IDataList pntData = pList?.copyData();
             if (pntData == null)
             {
                 return null;
@@ -107,19 +107,18 @@ namespace WellDataAssist
 
             string guidColName = project.getGUIDName();
             List<AdjustParam> dipList = GetTrackDataList(wellCode, pList);
-            // md is built by repeated addition, so rounding error can leave endMd out of the loop.
-            // For example, 0 to 1 in steps of 0.1 can end at 0.9.
-            for (double md = startMd; md <= endMd; md += interval)
+            // md is built by repeated addition, so endMd is allowed TOLERANCE of rounding error.
+            // For example, 0 to 1 in steps of 0.1 still ends at 1.
+            for (double md = startMd; md <= endMd + TOLERANCE; md += interval)
             {
                 DataRow dr = table.NewRow();
                 SqlPointData pnt = new SqlPointData(pList.getDepthCol(), dr, pntData, StructType.well);
                 pnt.setValue(guidColName, Guid.NewGuid());
                 AdjustParam p = DeviationAdjust.GetMdToTvdData(md, dipList, wellbasic);
                 WellTrackData trackData = new WellTrackData(pnt) { Md = md, Angle = p.InclineAngle, Azim = p.Azimuth };
-                // Last() throws when no survey point lies strictly shallower than md. This happens
-                // at md equal to or above the first station, so a startMd of 0 needs a station
-                // above 0.
-                TGS.DataInterface.Deviation.CalculateTrackData.GetCurrentTrackData(new WellTrackData(pList.getAllPoint().Where(d => d.getDepth() < md).OrderBy(d => d.getDepth()).Last()), trackData, wellbasic);
+                // The point is computed from the deepest survey point strictly shallower than md,
+                // or from the first station at md equal to or above it.
+                TGS.DataInterface.Deviation.CalculateTrackData.GetCurrentTrackData(new WellTrackData(pList.getAllPoint().Where(d => d.getDepth() < md).OrderBy(d => d.getDepth()).LastOrDefault() ?? pList.getAllPoint().MinBy(d => d.getDepth())), trackData, wellbasic);
                 list.Add(trackData);
             }
             return list;
@@ -487,12 +486,18 @@ namespace WellDataAssist
             for (int i = 0; i < depths.Length; i++)
             {
                 // IndexOf only matches a float exactly equal to a stored station value. Any other
-                // depth falls back to the first station, and that station's depth is returned
-                // instead of the requested one.
+                // depth is interpolated between the two stations that bracket it, in either depth
+                // order; beyond the ends the end station's X and Y are used.
                 idx = depthList.IndexOf(depths[i]);
                 if (idx < 0)
                 {
-                    coords.Add(new double[] { xs[0], ys[0], depthList[0] });
+                    int k = 1;
+                    while (k < depthList.Count - 1 && (depthList[k] - depthList[0]) * (depths[i] - depthList[k]) > 0)
+                    {
+                        k++;
+                    }
+                    double weight = Math.Clamp((depths[i] - depthList[k - 1]) / (double)(depthList[k] - depthList[k - 1]), 0, 1);
+                    coords.Add(new double[] { xs[k - 1] + weight * (xs[k] - xs[k - 1]), ys[k - 1] + weight * (ys[k] - ys[k - 1]), depths[i] });
                 }
                 else
                 {
@@ -605,6 +610,10 @@ namespace WellDataAssist
         {
             string tabName = GetPropertyInfo().GetActivationTrackTabName(dataList.WellCode);
             IPointList pointList = project.getWellDataPoint(dataList.WellCode, tabName);
+            if (pointList == null)
+            {
+                return false;
+            }
 
             List<AdjustParam> dipList = GetTrackDataList(dataList.WellCode, pointList);
             WellBasic wellBasic = project.getWellBasicByCode(dataList.WellCode);
@@ -642,16 +651,17 @@ namespace WellDataAssist
                 WellTrackData trackData = null;
                 AdjustParam param = null;
                 DataRow dr = table.NewRow();
-                SqlPointData pnt = new SqlPointData(pointList.getDepthCol(), dr, pntData, StructType.well);
+                IPoint pnt = new SqlPointData(pointList.getDepthCol(), dr, pntData, StructType.well);
                 switch (dataList.SrcType)
                 {
                     case ASG_DEPTH_TYPE.MD:
                         // A depth within TOLERANCE of an existing survey station reuses that
-                        // station instead of recomputing it through the deviation adjustment.
+                        // station instead of recomputing it through the deviation adjustment; TVT
+                        // and TST are then computed on that station too.
                         if (pointList.getAllPoint().Any(d => Math.Abs(d.getDepth() - depth) < TOLERANCE))
                         {
-                            var tmp = pointList.getAllPoint().First(d => Math.Abs(d.getDepth() - depth) < TOLERANCE);
-                            trackData = new WellTrackData(tmp);
+                            pnt = pointList.getAllPoint().First(d => Math.Abs(d.getDepth() - depth) < TOLERANCE);
+                            trackData = new WellTrackData(pnt);
                         }
                         else
                         {
@@ -690,10 +700,9 @@ namespace WellDataAssist
                 }
                 else
                 {
-                    // Last() throws when no survey point lies strictly shallower than the
-                    // converted MD, for example when converting the depth of the first station
-                    // itself.
-                    TGS.DataInterface.Deviation.CalculateTrackData.GetCurrentTrackData(new WellTrackData(pointList.getAllPoint().Where(d => d.getDepth() < trackData.Md).OrderBy(d => d.getDepth()).Last()), trackData, wellBasic);
+                    // Computed from the deepest survey point strictly shallower than the converted
+                    // MD, or from the first station at or above it.
+                    TGS.DataInterface.Deviation.CalculateTrackData.GetCurrentTrackData(new WellTrackData(pointList.getAllPoint().Where(d => d.getDepth() < trackData.Md).OrderBy(d => d.getDepth()).LastOrDefault() ?? pointList.getAllPoint().MinBy(d => d.getDepth())), trackData, wellBasic);
                     bool isTwtNull = false;
                     if (dataList.DstType == ASG_DEPTH_TYPE.TWT || dataList.DstType == ASG_DEPTH_TYPE.OWT)
                     {

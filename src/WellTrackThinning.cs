@@ -31,19 +31,22 @@ namespace WellDataAssist
             }
             AddNewData(newDev, dev, lstData, 0);
 
-            // j is the start of the current chord and i its candidate end; the scan starts at 2
-            // because point 0 is already kept and point 1 can never be dropped from a chord that
-            // only spans it.
+            // j is the start of the current chord, always the last point kept, and i its candidate
+            // end; the scan starts at 2 because point 0 is already kept and point 1 can never be
+            // dropped from a chord that only spans it.
             int i = 2;
             int j = 0;
             for (; i < dev.Xs.Count; i++)
             {
                 // An exact 180 degree azimuth flip between neighbours forces both points to be
-                // kept and restarts the chord at i-1.
+                // kept, i-1 only if it is not kept already, and restarts the chord at i.
                 if (CheckPtAzzimAngle(dev, i))//The angle between i and i-1 equals 180;
                 {
-                    j = i - 1;
-                    AddNewData(newDev, dev, lstData, j);
+                    if (j != i - 1)
+                    {
+                        AddNewData(newDev, dev, lstData, i - 1);
+                    }
+                    j = i;
                     AddNewData(newDev, dev, lstData, i);
                     continue;
                 }
@@ -53,8 +56,12 @@ namespace WellDataAssist
                     AddNewData(newDev, dev, lstData, j);
                 }
             }
-            // The last point is always kept, so the thinned track keeps both original endpoints.
-            AddNewData(newDev, dev, lstData, dev.Xs.Count - 1);
+            // The last point is always kept, once, so the thinned track keeps both original
+            // endpoints.
+            if (j != dev.Xs.Count - 1)
+            {
+                AddNewData(newDev, dev, lstData, dev.Xs.Count - 1);
+            }
             foreach (KeyValuePair<uint, FloatArray> pair in lstData)
             {
                 if (pair.Value.Values.Count > 0)

@@ -84,7 +84,7 @@ namespace WellDataAssist
             {
                 _tabType = trackTableItem.value.ToString();
             }
-            _trackList = trackList.getAllPoint();
+            _trackList = trackList?.getAllPoint();
             _densify = densify;
             _coord = coord;
         }
@@ -608,9 +608,9 @@ namespace WellDataAssist
             // Absolute X and Y are not needed here. The start coordinate is fixed at the origin,
             // so only relative positions reach the algorithm.
             double[] defaultXY = new double[3];
-            // densify is false, so points whose Remark is "True" are left out of the data sent to
-            // the algorithm.
-            WellTrackWrapper trackWrapper = new WellTrackWrapper(trackList, defaultXY, false);
+            // densify is true, so points whose Remark is "True" are sent to the algorithm too and
+            // the result stays index-aligned with trackList.
+            WellTrackWrapper trackWrapper = new WellTrackWrapper(trackList, defaultXY, true);
             WellDataDeviation wellDev = trackWrapper.GetWellDevition();
             CPET.OST.SurveyAlgoRef surveyAlgo = new CPET.OST.SurveyAlgoRef();
             // The deviation goes to the algorithm as protobuf bytes. The result comes back as
@@ -630,8 +630,8 @@ namespace WellDataAssist
         }
 
         /// <summary>
-        /// Appends one point to every base series of dev, and to each optional series the track
-        /// has. VS is not appended here.
+        /// Appends one point to every base series of dev, VS included, and to each optional series
+        /// the track has.
         /// </summary>
         private void PushTrackData(WellDataDeviation dev, WellTrackData curTrack, int depthType, double topDepth, double botDepth, bool isIncWell = true, bool cutRange = true)
         {
@@ -673,6 +673,7 @@ namespace WellDataAssist
             dev.Datas[TrackWrapper.YOFF].Values.Add((float)curTrack.YOffset);
             dev.Datas[TrackWrapper.DOGLEG].Values.Add((float)curTrack.Dogleg);
             dev.Datas[TrackWrapper.TOOLDEG].Values.Add((float)curTrack.ToolDeg);
+            dev.Datas[TrackWrapper.VS].Values.Add((float)curTrack.VSection);
             if (HasXY)
             {
                 dev.Xs.Add(curTrack.X);
@@ -681,9 +682,10 @@ namespace WellDataAssist
             else
             {
                 // When no absolute X/Y exist, each position is the previous pushed position plus
-                // this point's offset. The first pushed point starts from _coord.
-                dev.Xs.Add((dev.Xs.Count > 0 ? dev.Xs.Last() : _coord[0]) + curTrack.XOffset);
-                dev.Ys.Add((dev.Ys.Count > 0 ? dev.Ys.Last() : _coord[1]) + curTrack.YOffset);
+                // this point's offset. The first pushed point starts from _coord plus the offsets
+                // of the points above it.
+                dev.Xs.Add((dev.Xs.Count > 0 ? dev.Xs.Last() : _coord[0] + _trackList.Where(p => p.getDepth() < curTrack.Md).Sum(p => new WellTrackData(p).XOffset)) + curTrack.XOffset);
+                dev.Ys.Add((dev.Ys.Count > 0 ? dev.Ys.Last() : _coord[1] + _trackList.Where(p => p.getDepth() < curTrack.Md).Sum(p => new WellTrackData(p).YOffset)) + curTrack.YOffset);
             }
             if(HasThl)
             {
@@ -768,7 +770,7 @@ namespace WellDataAssist
                 }
             }
             // 2,尾巴截断
-            if (lastRangeMid < tracks.Count - 1)
+            if (lastRangeMid >= 0 && lastRangeMid < tracks.Count - 1)
             {
                 next = new WellTrackData(tracks[lastRangeMid + 1]);
                 PushTrackData(dev, next, depthType, minDepth, maxDepth, true, false);
@@ -807,6 +809,9 @@ namespace WellDataAssist
                 double head = (depthTop - prevTvd) / (nextTvd - prevTvd);
                 float prevTvdss = mdArray.Values[count - 2];
                 float lastTvdss = mdArray.Values[count - 1];
+                // As in TVDSS mode, a bottom bound below the last point is raised to the last
+                // point's MD, so the last point is not moved beyond the end of the track.
+                depthBot = depthBot > lastTvdss ? lastTvdss : depthBot;
                 double tail = (depthBot - prevTvdss) / (lastTvdss - prevTvdss);
                 double adjustTvdss = (tvdssArray.Values[1] - tvdssArray.Values[0]) * head + tvdssArray.Values[0];
                 double adjustTvdssLast = (tvdssArray.Values[count - 1] - tvdssArray.Values[count - 2]) * tail + tvdssArray.Values[count - 2];

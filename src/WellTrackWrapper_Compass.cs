@@ -201,8 +201,8 @@ namespace WellDataAssist
             double coordY = _coord[1];
             foreach (SurveyStation ss in _trackList)
             {
-                SurveyStation visualTrack = new SurveyStation();
-                visualTrack = ss;
+                // A copy, so the conversions below leave the caller's station as stored.
+                SurveyStation visualTrack = CopyStation(ss);
                 // The first argument selects the kind of datum conversion. MD uses 2, TVD and
                 // TVDSS use 3, and azimuth uses 4. Keep these in step with the same calls in
                 // GetVisualWellDataTable.
@@ -285,7 +285,7 @@ namespace WellDataAssist
             // This is a zero origin. Only the vertical section is read back, and it does not
             // depend on the map origin.
             double[] coord = new double[3];
-            WellTrackWrapper track = new WellTrackWrapper(trackList, coord, false);
+            WellTrackWrapper track = new WellTrackWrapper(trackList, coord, true);
             WellDataDeviation dev = track.GetWellDevition();
             SurveyAlgoRef algoRef = new SurveyAlgoRef();
             // The deviation crosses the native boundary as serialized protobuf bytes. The result
@@ -333,9 +333,9 @@ namespace WellDataAssist
             double coordY = _coord[1];
             foreach (SurveyStation ss in _trackList)
             {
-                // Each row starts from a fresh station. A field with no unit entry is therefore
-                // left at the station's default value instead of the raw value.
-                SurveyStation visualTrack = new SurveyStation();
+                // Each row starts from a copy of the station. A field with no unit entry therefore
+                // keeps the raw stored value.
+                SurveyStation visualTrack = CopyStation(ss);
                 DataRow row = dt.NewRow();
                 if (infos.ContainsKey(SurveyStation.MdField))
                 {
@@ -472,6 +472,7 @@ namespace WellDataAssist
             dev.Datas[(uint)TVDDTag.N].Values.Add((float)curTrack.YOffset);
             dev.Datas[(uint)TVDDTag.Dls].Values.Add((float)curTrack.Dogleg);
             dev.Datas[(uint)TVDDTag.Gtf].Values.Add((float)curTrack.ToolDeg);
+            dev.Datas[(uint)TVDDTag.VSection].Values.Add((float)curTrack.VSection);
             if (HasXY)
             {
                 dev.Xs.Add(curTrack.X);
@@ -532,7 +533,7 @@ namespace WellDataAssist
                     find = i;
                 }
             }
-            if (find < tracks.Count - 2)
+            if (find >= 0 && find < tracks.Count - 1)
             {
                 last = new WellTrackData(tracks[find + 1]);
                 PushTrackData(dev, last, depthType, minDepth, maxDepth, true, false);
@@ -852,6 +853,11 @@ namespace WellDataAssist
                 return false;
             }
             return true;
+        }
+        /// <summary>A copy of the station, field by field.</summary>
+        private static SurveyStation CopyStation(SurveyStation ss)
+        {
+            return new SurveyStation { MD = ss.MD, TVD = ss.TVD, Tvdss = ss.Tvdss, Incl = ss.Incl, Azim = ss.Azim, NS = ss.NS, EW = ss.EW, DLS = ss.DLS, GTF = ss.GTF, vertical_sect = ss.vertical_sect, X = ss.X, Y = ss.Y };
         }
         private SurveyStation FirstTrack()
         {

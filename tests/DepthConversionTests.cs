@@ -31,6 +31,7 @@ namespace WellDataAssist.Tests
         {
             Assert.Equal(Tvd300, Convert(MD, TVD, 300)[0], 3);
             Assert.Equal(50 - Tvd300, Convert(MD, TVDSS, 300)[0], 3);
+            Assert.Equal(0, Convert(MD, TVD, 0)[0]);
             Assert.Equal(300, Convert(TVD, MD, Tvd300)[0], 3);
             Assert.Equal(300, Convert(TVDSS, MD, 50 - Tvd300)[0], 3);
             Assert.Equal(-70, Convert(TVD, TVDSS, 120)[0]);
@@ -66,6 +67,8 @@ namespace WellDataAssist.Tests
 
             Assert.Equal(tvt, Convert(MD, TVT, 300)[0], 3);
             Assert.Equal(tvt * Math.Cos(Rad(10)), Convert(MD, TST, 300)[0], 3);
+            // At a station the station itself is used.
+            Assert.Equal((double)_track.Rows[2]["TVD"] - (140 + Math.Tan(Rad(10)) * ((double)_track.Rows[2]["X"] - 1010)), Convert(MD, TVT, 200)[0], 3);
         }
 
         [Fact]
@@ -91,6 +94,18 @@ namespace WellDataAssist.Tests
             Assert.Equal(Tvd300 + 25, samples[2].Tvd, 6);
             Assert.Null(_loader.CalculateTrackData("DC", 250, 350, 0));
             Assert.Null(_loader.CalculateTrackData("nowhere", 0, 100, 10));
+            Assert.Equal(new double[] { 0, 50, 100 }, _loader.CalculateTrackData("DC", 0, 100, 50).Select(s => s.Tvd));
+        }
+
+        [Fact]
+        public void CalculateTrackDataAndDepthConvert_FailWhenTheActiveTrackTableIsMissing()
+        {
+            Host.Properties.ActiveTracks["DC"] = new TrackProperty { TableName = "gone" };
+            var request = new DepthConvertDataList { WellCode = "DC", SrcType = MD, DstType = TVD, Depths = { 300 } };
+
+            Assert.Null(_loader.CalculateTrackData("DC", 0, 100, 10));
+            Assert.False(_loader.DepthConvert(ref request));
+            Assert.Null(_loader.GetWellDeviation(new[] { "DC", "n" }));
         }
     }
 }

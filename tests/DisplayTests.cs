@@ -69,7 +69,8 @@ namespace WellDataAssist.Tests
         [Fact]
         public void Compass_GetVisualWellDevitionAndDataTableConvertThroughDatumAndUnits()
         {
-            WellDataDeviation dev = new WellTrackWrapper_Compass(Stations(), new double[] { 1000, 2000 }).GetVisualWellDevition(Host.Units);
+            List<SurveyStation> stations = Stations();
+            WellDataDeviation dev = new WellTrackWrapper_Compass(stations, new double[] { 1000, 2000 }).GetVisualWellDevition(Host.Units);
             DataTable shown = new WellTrackWrapper_Compass(Stations(), new double[] { 1000, 2000 }).GetVisualWellDataTable(Host.Units);
 
             Assert.Equal((200 - 10) / Ft, dev.Datas[0].Values[1], 3);
@@ -84,6 +85,7 @@ namespace WellDataAssist.Tests
             Assert.Equal(Rad(20), (double)shown.Rows[1][SurveyStation.InclField], 9);
             Assert.Equal((20 - 200) / Ft, (double)shown.Rows[1][SurveyStation.EwField], 6);
             Assert.Equal(1020.0, shown.Rows[1][SurveyStation.XField]);
+            Assert.Equal((200, 45, 10), (stations[1].MD, stations[1].Azim, stations[1].NS));
         }
 
         [Fact]
@@ -100,7 +102,8 @@ namespace WellDataAssist.Tests
         [Fact]
         public void Definitive_GetVisualWellDevitionPlacesPlainAndOffsetWells()
         {
-            WellDataDeviation plain = new DefinitiveSurvyWrapper(Definitive(), new double[2]).GetVisualWellDevition(Host.Units);
+            List<DefinitiveSurveyStation> stations = Definitive();
+            WellDataDeviation plain = new DefinitiveSurvyWrapper(stations, new double[2]).GetVisualWellDevition(Host.Units);
             var offsetWell = new DefinitiveSurvyWrapper(Definitive(), new double[2], true);
             offsetWell.SetOffsetLocation(5000, 7000);
             WellDataDeviation offset = offsetWell.GetVisualWellDevition(Host.Units);
@@ -113,6 +116,7 @@ namespace WellDataAssist.Tests
             Assert.Equal((-35 - 100) / Ft, plain.Ys[1], 6);
             Assert.Equal((5000 + 60 - 200) / Ft, offset.Xs[1], 6);
             Assert.Equal((7000 - 35 - 100) / Ft, offset.Ys[1], 6);
+            Assert.Equal((300, 120, 60), (stations[1].md, stations[1].azimuth, stations[1].offset_east));
         }
 
         [Fact]
@@ -135,9 +139,10 @@ namespace WellDataAssist.Tests
         {
             Host.Units.SetVisualMeasure("m");
 
-            var proxy = new SvyParamProxy { MD = 30, TVD = 12, INC = 0.5, AZI = 1 };
+            var proxy = new SvyParamProxy { MD = 30, TVD = 12, INC = 0.5, AZI = 1, NS = 40, EW = -25 };
 
             Assert.Equal((30.0, 12.0, 0.5, 1.0), (System.Math.Round(proxy.MD, 9), System.Math.Round(proxy.TVD, 9), System.Math.Round(proxy.INC, 9), System.Math.Round(proxy.AZI, 9)));
+            Assert.Equal((40.0, -25.0), (System.Math.Round(proxy.NS, 9), System.Math.Round(proxy.EW, 9)));
             Assert.Equal(30 / Ft, proxy[0], 9);
             Assert.Equal(0.5 * 180 / System.Math.PI, proxy[1], 9);
             Assert.Equal(180 / System.Math.PI, proxy[2], 9);

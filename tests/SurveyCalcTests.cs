@@ -4,6 +4,7 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using OSTWrapper;
+using TGS.Config;
 using TGS.Config.UnitSystem;
 using TGS.DataInterface.DataModel.Entity;
 using WellDataAssist.SurveyCalc;
@@ -101,10 +102,17 @@ namespace WellDataAssist.Tests
         }
 
         [Theory]
-        [InlineData(3)]
-        [InlineData(4)]
-        public void CurvatureAndSplineCaculators_DeriveMdAndAnglesFromPositions(int index)
+        [InlineData(3, false)]
+        [InlineData(4, false)]
+        [InlineData(3, true)]
+        [InlineData(4, true)]
+        public void CurvatureAndSplineCaculators_DeriveMdAndAnglesFromPositions(int index, bool trueNorthInMetres)
         {
+            if (trueNorthInMetres)
+            {
+                Host.Units.SetVisualMeasure("m");
+                DatumReferenceManager.Instance.NorthType = NorthType.True;
+            }
             // TVD, NS, EW: chords of 50 m, each 3 across for 4 down.
             DataTable table = Table(new double[] { 0, 0, 0 }, new double[] { 40, 30, 0 }, new double[] { 80, 60, 0 }, new double[] { 120, 90, 0 });
 
@@ -113,7 +121,7 @@ namespace WellDataAssist.Tests
             Assert.Equal(new short[] { 2, 920, 920, 920 }, rows.Select(r => r.Flag));
             Assert.Equal(new double[] { 0, 50, 100, 150 }, MetresOfMd(rows));
             Assert.Equal(Math.Atan2(3, 4) * 180 / Math.PI, rows[3].PlanINC, 9);
-            Assert.Equal(358, rows[3].PlanAZI, 9);
+            Assert.Equal(trueNorthInMetres ? 0 : 358, rows[3].PlanAZI, 9);
         }
 
         [Fact]

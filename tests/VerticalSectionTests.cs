@@ -21,10 +21,11 @@ namespace WellDataAssist.Tests
             CheckVerticalSection("VS2", WellTrackWrapper_Compass.CalcWellDevitionVSection);
         }
 
-        /// <summary>On a track that turns, each point's displacement projected on the closure.</summary>
+        /// <summary>On a track that turns, with a densified point, each point's displacement projected on the closure.</summary>
         private static void CheckVerticalSection(string code, Action<List<IPoint>> calculate)
         {
             DataTable table = Host.AddWell(code, 50, (0, 0, 0), (100, 20, 0), (200, 40, 60), (300, 60, 120));
+            table.Rows[2]["REMARK"] = "True";
             List<IPoint> points = Host.Points(code);
 
             calculate(points);

@@ -92,7 +92,7 @@ namespace WellDataAssist.Tests
             Assert.Equal(new[] { x1, x1 + 50, x1 + 100 }.Select(x => System.Math.Round(x, 6)), coords.Skip(1).Select(c => System.Math.Round(c[0], 6)));
             Assert.Equal(new double[] { 100, 150, 500 }, coords.Skip(1).Select(c => c[2]));
             Assert.Equal(x1, byType[0][0], 6);
-            Assert.Equal(new double[] { 1000, 2000, 0 }, byType[1]);
+            Assert.Equal(new[] { x1 + 50, 2000, 150 }.Select(v => System.Math.Round(v, 6)), byType[1].Select(v => System.Math.Round(v, 6)));
             Assert.False(_loader.GetDepthCoord(new[] { "WL5b", "n" }, new float[] { 0 }, ref byType, DepthType.MD));
             Assert.False(_loader.GetDepthCoord(Nowhere, new double[] { 0 }, ref coords));
         }

@@ -61,11 +61,19 @@ namespace WellDataAssist.Tests
         public void GetWellDevitionByMdRange_KeepsTheStationsInsideAndMovesTheEndsOntoTheBounds()
         {
             Host.AddWell("WT4", 50, (0, 0, 0), (100, 0, 0), (200, 0, 0), (300, 0, 0));
+            Host.AddWell("WT6", 50, (0, 0, 0), (100, 90, 90), (200, 90, 90), (300, 90, 90), (400, 90, 90));
 
             WellDataDeviation dev = new WellTrackWrapper(Host.Points("WT4"), Head).GetWellDevitionByMdRange(50, 250);
             WellDataDeviation two = new WellTrackWrapper(Host.Points("WT4").Take(2).ToList(), Head).GetWellDevitionByMdRange(20, 80);
+            WellDataDeviation whole = new WellTrackWrapper(Host.Points("WT6"), Head).GetWellDevition();
+            WellDataDeviation deeper = new WellTrackWrapper(Host.Points("WT6"), Head).GetWellDevitionByMdRange(250, 350);
 
             Assert.Equal(new float[] { 50, 100, 200, 250 }, dev.Datas[0].Values);
+            Assert.All(dev.Datas.Values, series => Assert.Equal(4, series.Values.Count));
+            Assert.Equal((whole.Xs[2] + whole.Xs[3]) / 2, deeper.Xs[0], 6);
+            Assert.Equal((whole.Xs[3] + whole.Xs[4]) / 2, deeper.Xs[2], 6);
+            Assert.Null(new WellTrackWrapper(Host.Points("WT4"), Head).GetWellDevitionByMdRange(120, 180));
+            Assert.Equal(new float[] { 50, 100, 200, 300 }, new WellTrackWrapper(Host.Points("WT4"), Head).GetWellDevitionByMdRange(50, 400).Datas[0].Values);
             Assert.Equal(new float[] { 0, -50, -150, -200 }, dev.Datas[2].Values);
             Assert.Equal(new float[] { 20, 80 }, two.Datas[0].Values);
             Assert.Equal(new float[] { 30, -30 }, two.Datas[2].Values);

@@ -18,8 +18,8 @@ namespace WellDataAssist.SurveyCalc
         }
 
         /// <summary>
-        /// Unlike the curvature method, coordinates are always rotated to grid north and are not
-        /// unit converted.
+        /// As in the curvature method, coordinates are rotated to grid north when grid north is the
+        /// reference, and unit converted.
         /// </summary>
         protected override void ProcessCalcData(SurveyCalcData data)
         {
@@ -28,9 +28,12 @@ namespace WellDataAssist.SurveyCalc
             var coordX = data.NS;
             var coordY = data.EW;
             DatumReferenceManager.Instance.LocalDbOffset(ref coordX, ref coordY);
-            DatumReferenceManager.Instance.TrueNorthToGridNorth(coordX, coordY, out coordX, out coordY);
-            data.NS = coordX;
-            data.EW = coordY;
+            if (DatumReferenceManager.Instance.NorthType == NorthType.Grid)
+            {
+                DatumReferenceManager.Instance.TrueNorthToGridNorth(coordX, coordY, out coordX, out coordY);
+            }
+            data.NS = StdUnitConverter.Instance().ConvertToAlgoMeasure(StdUnitConverter.Instance().NS, coordX);
+            data.EW = StdUnitConverter.Instance().ConvertToAlgoMeasure(StdUnitConverter.Instance().EW, coordY);
         }
     }
 }

@@ -120,12 +120,14 @@ namespace WellDataAssist.SurveyCalc
             }
             set
             {
-                // The setter relies on the cached ew from an earlier call, so setting EW and then
-                // NS, or the reverse, affects the result.
+                // The stored EW is read back first, so the point keeps its EW while NS is set;
+                // both stored grid values change with the rotation.
+                ew = EW;
                 ns = value;
                 datumReference.CoordDbOffset(ns, ew, out ns, out ew);
-                datumReference.TrueNorthToGridNorth(ns, ew, out double nns, out double _);
+                datumReference.TrueNorthToGridNorth(ns, ew, out double nns, out double nnw);
                 Data.NS = nns;
+                Data.EW = nnw;
             }
         }
         public double EW
@@ -138,9 +140,11 @@ namespace WellDataAssist.SurveyCalc
             }
             set
             {
+                ns = NS;
                 ew = value;
                 datumReference.CoordDbOffset(ns, ew, out ns, out ew);
-                datumReference.TrueNorthToGridNorth(ns, ew, out double _, out double nw);
+                datumReference.TrueNorthToGridNorth(ns, ew, out double nns, out double nw);
+                Data.NS = nns;
                 Data.EW = nw;
             }
         }
