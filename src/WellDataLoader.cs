@@ -158,9 +158,9 @@ namespace WellDataAssist
             return param;
         }
 
-        private TGS.ModuleInterface.PropertyManager.PropertyInfo GetPropertyInfo()
+        private PropertyInfo GetPropertyInfo()
         {
-            return TGS.ModuleInterface.PropertyManager.PropertyHelper.Instance.GetPropertyInfo(project.getProjectPath());
+            return PropertyHelper.Instance.GetPropertyInfo(project.getProjectPath());
         }
 
         /// <summary>
@@ -267,7 +267,7 @@ namespace WellDataAssist
                     // A Remark of "True" marks a densified intermediate station. These are dropped
                     // when densify is false.
                     bool isMid = point.Remark == true.ToString();
-                    if (!densify & isMid)
+                    if (!densify && isMid)
                     {
                         continue;
                     }
@@ -295,7 +295,7 @@ namespace WellDataAssist
                     point = new WellTrackData(pnt);
 
                     bool isMid = point.Remark == true.ToString();
-                    if (!densify & isMid)
+                    if (!densify && isMid)
                     {
                         continue;
                     }
@@ -391,9 +391,9 @@ namespace WellDataAssist
                 return false;
             }
             // NormalSegs[0] always exists here, because GetWellTrackData adds exactly one segment.
-            coord[0] = wellTrack.NormalSegs[0].Xs.Last<double>();
-            coord[1] = wellTrack.NormalSegs[0].Ys.Last<double>();
-            coord[2] = wellTrack.NormalSegs[0].Ds.Last<double>();
+            coord[0] = wellTrack.NormalSegs[0].Xs.Last();
+            coord[1] = wellTrack.NormalSegs[0].Ys.Last();
+            coord[2] = wellTrack.NormalSegs[0].Ds.Last();
             return true;
         }
 
@@ -406,7 +406,7 @@ namespace WellDataAssist
                 return double.MinValue;
             }
 
-            return wellTrack.NormalSegs[0].Ds.Last<double>();
+            return wellTrack.NormalSegs[0].Ds.Last();
         }
 
         /// <summary>

@@ -106,7 +106,7 @@ namespace WellDataAssist
             double b = dev.Xs[PosStart] - dev.Xs[PosEnd];
             Parallel.For(PosStart, PosEnd, (int index, ParallelLoopState state) =>
              {
-                 double nx = (double.NaN), ny = (double.NaN);
+                 double nx, ny;
                  double x = dev.Xs[index] - dev.Xs[PosStart];
                  double y = dev.Ys[index] - dev.Ys[PosStart];
                  // When the point already lies on the line its projection is the point itself,

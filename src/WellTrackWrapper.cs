@@ -188,7 +188,7 @@ namespace WellDataAssist
                 bool remark = wellTrack.Remark == true.ToString();
                 // A skipped point adds nothing to any series. All series therefore stay the same
                 // length as Xs and Ys.
-                if (!_densify && remark == true)
+                if (!_densify && remark)
                 {
                     continue;
                 }
@@ -293,7 +293,7 @@ namespace WellDataAssist
             {
                 var wellTrack = new WellTrackData(track);
                 bool remark = wellTrack.Remark == true.ToString();
-                if (!_densify && remark == true)
+                if (!_densify && remark)
                 {
                     continue;
                 }
@@ -486,7 +486,7 @@ namespace WellDataAssist
             {
                 wellTrack = new WellTrackData(track);
                 bool remark = wellTrack.Remark == true.ToString();
-                if (!_densify && remark == true)
+                if (!_densify && remark)
                 {
                     continue;
                 }

@@ -436,7 +436,7 @@ namespace WellDataAssist
         /// </summary>
         private void PushTrackData(WellDataDeviation dev, WellTrackData curTrack, int depthType, double topDepth, double botDepth, bool isIncWell = true, bool cutRange = true)
         {
-            if (isIncWell & cutRange)
+            if (isIncWell && cutRange)
             {
                 if (depthType == (int)TVDDTag.Meas)
                 {
@@ -483,8 +483,8 @@ namespace WellDataAssist
             {
                 // Precondition: Xs and Ys must already hold at least one value. Last() on an empty
                 // list throws. The new position is the previous one plus this station's offset.
-                dev.Xs.Add(dev.Xs.Last<double>() + curTrack.XOffset);
-                dev.Ys.Add(dev.Ys.Last<double>() + curTrack.YOffset);
+                dev.Xs.Add(dev.Xs.Last() + curTrack.XOffset);
+                dev.Ys.Add(dev.Ys.Last() + curTrack.YOffset);
             }
             if (HasThl)
             {
@@ -865,7 +865,7 @@ namespace WellDataAssist
             {
                 return null;
             }
-            return _trackList.First<SurveyStation>();
+            return _trackList.First();
         }
 
         public bool HasThl

@@ -50,7 +50,7 @@ namespace WellDataAssist.SurveyCalc
 
         public override string ToString()
         {
-            return string.Join(",", calcManager.Fields.Where((v, i) => validFields.Contains(i)).Select((v, _) => v).ToArray());
+            return string.Join(",", calcManager.Fields.Where((v, i) => validFields.Contains(i)).ToArray());
         }
         public SvyParamProxy CalcParam { get; }
          static protected int[] svyTypes = Enum.GetValues(typeof(OSTSryType)).Cast<int>().ToArray();
@@ -121,7 +121,7 @@ namespace WellDataAssist.SurveyCalc
                     {
                         // Stations whose MD matches an existing result within 1e-5 are skipped,
                         // keeping the existing one; the rest are merged and sorted by MD.
-                        if (results?.FindIndex(v => Math.Abs(v.MD - item.MD) < 1e-5) >= 0)
+                        if (results.FindIndex(v => Math.Abs(v.MD - item.MD) < 1e-5) >= 0)
                         {
                             if (!bf && !GetGoOnFlag())
                             {

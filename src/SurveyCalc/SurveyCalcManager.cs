@@ -78,7 +78,7 @@ namespace WellDataAssist.SurveyCalc
         /// </summary>
         public double GetAvgDLS(IList<PlanResult> prs)
         {
-            return prs.Select((v, i) => StdUnitConverter.Instance().ConvertToDBValByAlgoMeasure(StdUnitConverter.Instance().CL, v.PlanCL) * StdUnitConverter.Instance().ConvertToDBValByAlgoMeasure(StdUnitConverter.Instance().DogLeg, v.PlanDogleg)).Aggregate((v1, v2) => v1 + v2) / GetDeltaDepth(prs);
+            return prs.Select(v => StdUnitConverter.Instance().ConvertToDBValByAlgoMeasure(StdUnitConverter.Instance().CL, v.PlanCL) * StdUnitConverter.Instance().ConvertToDBValByAlgoMeasure(StdUnitConverter.Instance().DogLeg, v.PlanDogleg)).Aggregate((v1, v2) => v1 + v2) / GetDeltaDepth(prs);
         }
         private double GetDeltaDepth(IList<PlanResult> MData)
         {
@@ -96,6 +96,6 @@ namespace WellDataAssist.SurveyCalc
 
         public string[] Fields = new[] { "MD", "INC", "AZI", "TVD", "NS", "EW", "HX", "HY", "HZ", "GX", "GY", "GZ" };
 
-        private TGS.Config.UnitSystem.UnitSystemManager _unitSysMgr = ProjectManager.ActiveProject.UnitSysMgr();
+        private UnitSystemManager _unitSysMgr = ProjectManager.ActiveProject.UnitSysMgr();
     }
 }
