@@ -101,7 +101,7 @@ namespace WellDataAssist
         /// </summary>
         private static bool IsSelectedPt(WellDataDeviation dev, int PosStart, int PosEnd)
         {
-            bool rg = false;
+            bool selected = false;
             double a = dev.Ys[PosEnd] - dev.Ys[PosStart];
             double b = dev.Xs[PosStart] - dev.Xs[PosEnd];
             Parallel.For(PosStart, PosEnd, (int index, ParallelLoopState state) =>
@@ -121,15 +121,15 @@ namespace WellDataAssist
                      nx = (b * (b * x - a * y)) / (a * a + b * b);
                      ny = (a * (-b * x + a * y)) / (a * a + b * b);
                  }
-                 // The loop is stopped on the first far point; rg is only ever set to true, so
+                 // The loop is stopped on the first far point; selected is only ever set to true, so
                  // concurrent writes from several iterations still agree.
                  if (System.Math.Pow(nx - x, 2) + System.Math.Pow(ny - y, 2) > Max_Dist)
                  {
                      state.Stop();
-                     rg = true;
+                     selected = true;
                  }
              });
-            return rg;
+            return selected;
         }
 
         private static bool CheckPtAzzimAngle(WellDataDeviation dev, int posEnd)

@@ -799,20 +799,18 @@ namespace WellDataAssist
             // 0节段补偿
             if (depthType == 0)
             {
-                // In MD mode, the end fractions are computed from MD even though the local names
-                // say Tvd and Tvdss.
-                float prevTvd = mdArray.Values[0];
-                float nextTvd = mdArray.Values[1];
+                float prevMd = mdArray.Values[0];
+                float nextMd = mdArray.Values[1];
                 // head is how far the top bound lies along the first segment. For example, MD 950
                 // and 1050 with top 1000 give head 0.5, so TVD, TVDSS, X and Y are set halfway
                 // along that segment.
-                double head = (depthTop - prevTvd) / (nextTvd - prevTvd);
-                float prevTvdss = mdArray.Values[count - 2];
-                float lastTvdss = mdArray.Values[count - 1];
+                double head = (depthTop - prevMd) / (nextMd - prevMd);
+                float prevMdLast = mdArray.Values[count - 2];
+                float lastMd = mdArray.Values[count - 1];
                 // As in TVDSS mode, a bottom bound below the last point is raised to the last
                 // point's MD, so the last point is not moved beyond the end of the track.
-                depthBot = depthBot > lastTvdss ? lastTvdss : depthBot;
-                double tail = (depthBot - prevTvdss) / (lastTvdss - prevTvdss);
+                depthBot = depthBot > lastMd ? lastMd : depthBot;
+                double tail = (depthBot - prevMdLast) / (lastMd - prevMdLast);
                 double adjustTvdss = (tvdssArray.Values[1] - tvdssArray.Values[0]) * head + tvdssArray.Values[0];
                 double adjustTvdssLast = (tvdssArray.Values[count - 1] - tvdssArray.Values[count - 2]) * tail + tvdssArray.Values[count - 2];
                 double adjustTvd = (tvdArray.Values[1] - tvdArray.Values[0]) * head + tvdArray.Values[0];

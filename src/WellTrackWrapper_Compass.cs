@@ -285,19 +285,19 @@ namespace WellDataAssist
             // This is a zero origin. Only the vertical section is read back, and it does not
             // depend on the map origin.
             double[] coord = new double[3];
-            WellTrackWrapper track = new WellTrackWrapper(trackList, coord, true);
-            WellDataDeviation dev = track.GetWellDevition();
+            WellTrackWrapper trackWrapper = new WellTrackWrapper(trackList, coord, true);
+            WellDataDeviation dev = trackWrapper.GetWellDevition();
             SurveyAlgoRef algoRef = new SurveyAlgoRef();
             // The deviation crosses the native boundary as serialized protobuf bytes. The result
             // comes back as bytes and is parsed with the WellDataDeviation parser.
-            TGS.InteropEventArgs stat = new TGS.InteropEventArgs(dev.ToByteArray());
-            algoRef.calcWellDevVertSection(stat);
-            WellDataDeviation pDev = WellDataDeviation.Parser.ParseFrom(stat.ResultData.DataArray);
-            FloatArray vSections = pDev.Datas[(uint)TVDDTag.VSection];
+            TGS.InteropEventArgs eventArg = new TGS.InteropEventArgs(dev.ToByteArray());
+            algoRef.calcWellDevVertSection(eventArg);
+            WellDataDeviation newDev = WellDataDeviation.Parser.ParseFrom(eventArg.ResultData.DataArray);
+            FloatArray vSections = newDev.Datas[(uint)TVDDTag.VSection];
             for (int i = 0; i < trackList.Count; i++)
             {
-                WellTrackData track2 = new WellTrackData(trackList[i]);
-                track2.VSection = vSections.Values[i];
+                WellTrackData wellTrack = new WellTrackData(trackList[i]);
+                wellTrack.VSection = vSections.Values[i];
             }
         }
 
@@ -648,7 +648,7 @@ namespace WellDataAssist
             PushTrackData(dev, secondTrack, depthType, tvdssTop, tvdssBot, false, true);
             FloatArray mdDatas = new FloatArray();
             FloatArray tvdDatas = new FloatArray();
-            FloatArray nDatas = new FloatArray();
+            FloatArray tvdssDatas = new FloatArray();
             double md1 = dev.Datas[(uint)TVDDTag.Meas].Values[0];
             double md2 = dev.Datas[(uint)TVDDTag.Meas].Values[1];
             double tvd1 = dev.Datas[(uint)TVDDTag.Tvd].Values[0];
@@ -665,7 +665,7 @@ namespace WellDataAssist
                 double tvdTop = (tvdssTop - tvdss1) * (tvd2 - tvd1) / (tvdss2 - tvdss1) + tvd1;
                 tvdDatas.Values.Add((float)tvdTop);
 
-                nDatas.Values.Add((float)tvdssTop);
+                tvdssDatas.Values.Add((float)tvdssTop);
             }
             if (firstTrack.Tvdss >= tvdssBot && secondTrack.Tvdss < tvdssBot)
             {
@@ -675,7 +675,7 @@ namespace WellDataAssist
                 double tvdBot = (tvdssBot - tvdss1) * (tvd2 - tvd1) / (tvdss2 - tvdss1) + tvd1;
                 tvdDatas.Values.Add((float)tvdBot);
 
-                nDatas.Values.Add((float)tvdssBot);
+                tvdssDatas.Values.Add((float)tvdssBot);
             }
             // The MD, TVD and TVDSS arrays are replaced only when an interpolated value exists.
             // Other arrays keep their two station values, so lengths can differ afterwards.
@@ -689,10 +689,10 @@ namespace WellDataAssist
                 dev.Datas.Remove((uint)TVDDTag.Tvd);
                 dev.Datas.Add((uint)TVDDTag.Tvd, tvdDatas);
             }
-            if (nDatas.Values.Count > 0)
+            if (tvdssDatas.Values.Count > 0)
             {
                 dev.Datas.Remove((uint)TVDDTag.Tvdss);
-                dev.Datas.Add((uint)TVDDTag.Tvdss, nDatas);
+                dev.Datas.Add((uint)TVDDTag.Tvdss, tvdssDatas);
             }
         }
 
@@ -709,7 +709,7 @@ namespace WellDataAssist
             PushTrackData(dev, secondTrack, (int)TVDDTag.Meas, mdTop, mdBot, false, true);
             FloatArray mdDatas = new FloatArray();
             FloatArray tvdDatas = new FloatArray();
-            FloatArray nDatas = new FloatArray();
+            FloatArray tvdssDatas = new FloatArray();
             double md1 = dev.Datas[(uint)TVDDTag.Meas].Values[0];
             double md2 = dev.Datas[(uint)TVDDTag.Meas].Values[1];
             double tvd1 = dev.Datas[(uint)TVDDTag.Tvd].Values[0];
@@ -719,7 +719,7 @@ namespace WellDataAssist
             if (mdTop > firstTrack.Md && mdTop <= secondTrack.Md)
             {
                 double tvdssTop = (mdTop - md1) * (tvdss2 - tvdss1) / (md2 - md1) + tvdss1;
-                nDatas.Values.Add((float)tvdssTop);
+                tvdssDatas.Values.Add((float)tvdssTop);
 
                 double tvdTop = (mdTop - md1) * (tvd2 - tvd1) / (md2 - md1) + tvd1;
                 tvdDatas.Values.Add((float)tvdTop);
@@ -729,7 +729,7 @@ namespace WellDataAssist
             if (mdBot > firstTrack.Md && mdBot <= secondTrack.Md)
             {
                 double tvdssBot = (mdBot - md1) * (tvdss2 - tvdss1) / (md2 - md1) + tvdss1;
-                nDatas.Values.Add((float)tvdssBot);
+                tvdssDatas.Values.Add((float)tvdssBot);
 
                 double tvdBot = (mdBot - md1) * (tvd2 - tvd1) / (md2 - md1) + tvd1;
                 tvdDatas.Values.Add((float)tvdBot);
@@ -746,10 +746,10 @@ namespace WellDataAssist
                 dev.Datas.Remove((uint)TVDDTag.Tvd);
                 dev.Datas.Add((uint)TVDDTag.Tvd, tvdDatas);
             }
-            if (nDatas.Values.Count > 0)
+            if (tvdssDatas.Values.Count > 0)
             {
                 dev.Datas.Remove((uint)TVDDTag.Tvdss);
-                dev.Datas.Add((uint)TVDDTag.Tvdss, nDatas);
+                dev.Datas.Add((uint)TVDDTag.Tvdss, tvdssDatas);
             }
         }
 

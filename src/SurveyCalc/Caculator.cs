@@ -112,7 +112,7 @@ namespace WellDataAssist.SurveyCalc
             }
             else
             {
-                bool bf = false;
+                bool duplicateFound = false;
                 var results = PlanResults?.Select(GetSurveyCalcData).ToList();
 
                 if (results != null)
@@ -123,12 +123,12 @@ namespace WellDataAssist.SurveyCalc
                         // keeping the existing one; the rest are merged and sorted by MD.
                         if (results.FindIndex(v => Math.Abs(v.MD - item.MD) < 1e-5) >= 0)
                         {
-                            if (!bf && !GetGoOnFlag())
+                            if (!duplicateFound && !GetGoOnFlag())
                             {
                                 PlanResults = null;
                                 return null;
                             }
-                            bf = true;
+                            duplicateFound = true;
                         }
                         else results.Add(item);
 

@@ -40,7 +40,7 @@ namespace WellDataAssist.SurveyCalc
                 new CurvCaculator(this), 
                 new SplineCaculator(this)
             };
-            StdUnitConverter fieldUnit = StdUnitConverter.Instance();
+            StdUnitConverter unitConverter = StdUnitConverter.Instance();
             // Unit labels matching Fields by index; the six magnetic and gravity fields all use
             // the depth unit.
             this.FldUnitClass = new string[] {
@@ -50,12 +50,12 @@ namespace WellDataAssist.SurveyCalc
                 SurveyStation.TvdField,
                 SurveyStation.NsField,
                 SurveyStation.EwField,
-                fieldUnit.DEPTH,
-                fieldUnit.DEPTH,
-                fieldUnit.DEPTH,
-                fieldUnit.DEPTH,
-                fieldUnit.DEPTH,
-                fieldUnit.DEPTH
+                unitConverter.DEPTH,
+                unitConverter.DEPTH,
+                unitConverter.DEPTH,
+                unitConverter.DEPTH,
+                unitConverter.DEPTH,
+                unitConverter.DEPTH
             };
         }
 

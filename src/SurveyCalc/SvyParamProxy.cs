@@ -125,9 +125,9 @@ namespace WellDataAssist.SurveyCalc
                 ew = EW;
                 ns = value;
                 datumReference.CoordDbOffset(ns, ew, out ns, out ew);
-                datumReference.TrueNorthToGridNorth(ns, ew, out double nns, out double nnw);
-                Data.NS = nns;
-                Data.EW = nnw;
+                datumReference.TrueNorthToGridNorth(ns, ew, out double gridNs, out double gridEw);
+                Data.NS = gridNs;
+                Data.EW = gridEw;
             }
         }
         public double EW
@@ -143,9 +143,9 @@ namespace WellDataAssist.SurveyCalc
                 ns = NS;
                 ew = value;
                 datumReference.CoordDbOffset(ns, ew, out ns, out ew);
-                datumReference.TrueNorthToGridNorth(ns, ew, out double nns, out double nw);
-                Data.NS = nns;
-                Data.EW = nw;
+                datumReference.TrueNorthToGridNorth(ns, ew, out double gridNs, out double gridEw);
+                Data.NS = gridNs;
+                Data.EW = gridEw;
             }
         }
         protected override double getValue(int index)
